@@ -53,6 +53,13 @@ namespace NationalInstruments.MeasurementStudio.CodeGeneration.Tests
         }
 
         [Fact]
+        public void SecondExecuteGeneratesFromItsOwnValues()
+        {
+            generator.Execute(Template, Tables("Customers", "Orders"));
+            Assert.Equal("class Other { }\n", generator.Execute(Template, Tables("Other")));
+        }
+
+        [Fact]
         public void ExecuteRejectsMissingArguments()
         {
             var cache = Tables("Customers");

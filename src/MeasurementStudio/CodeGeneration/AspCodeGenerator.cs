@@ -152,8 +152,9 @@ namespace NationalInstruments.MeasurementStudio.CodeGeneration
             foreach (string key in cache.Keys)
             {
                 // HttpRuntime.Cache is shared by the whole application domain, so every template
-                // run in it sees these entries. Add leaves an existing key's value unchanged, so a
-                // later call with the same key still exposes the value from the first call.
+                // run in it sees these entries. Add leaves an existing key's value unchanged, so the
+                // key is removed first and each call exposes its own value.
+                HttpRuntime.Cache.Remove(key);
                 HttpRuntime.Cache.Add(key, cache[key], null, Cache.NoAbsoluteExpiration,
                     Cache.NoSlidingExpiration, CacheItemPriority.NotRemovable, null);
             }
