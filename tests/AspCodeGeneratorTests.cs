@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NationalInstruments.MeasurementStudio.CodeGeneration.Tests
 {
-    public class AspCodeGeneratorTests
+    public class AspCodeGeneratorTests : IDisposable
     {
         private const string Template = "Class.aspx";
         private const string Expected = "class Customers { }\nclass Orders { }\n";
@@ -23,6 +23,11 @@ namespace NationalInstruments.MeasurementStudio.CodeGeneration.Tests
             string library = typeof(AspCodeGenerator).Assembly.Location;
             File.Copy(library, Path.Combine(folder, "bin", Path.GetFileName(library)));
             generator = (AspCodeGenerator)ApplicationHost.CreateApplicationHost(typeof(AspCodeGenerator), "/", folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
         }
 
         private static Dictionary<String, Object> Tables(params string[] names)
