@@ -54,16 +54,12 @@ namespace NationalInstruments.MeasurementStudio.CodeGeneration
                 throw new ArgumentNullException("cache");
             }
 
-            string result = string.Empty;
-
             // The text is read back from the StringWriter inside the using block, before the
             // writer is disposed.
             using (StringWriter writer = new StringWriter())
             {
-                result = Execute(templateFile, cache, writer);
+                return Execute(templateFile, cache, writer);
             }
-
-            return result;
         }
 
         /// <summary>
